@@ -56,6 +56,7 @@ public class singleplayer_code : MonoBehaviour {
     }
 
     public void joystick_isu(){
+        joystickfg.transform.position = joystickbg.transform.position;
     }
 
 
