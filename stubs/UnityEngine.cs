@@ -113,7 +113,7 @@ namespace UnityEngine
         bool on = true;
         internal bool started;
         public bool enabled { get => on; set => Engine.Change(() => on = value); }
-        public bool isActiveAndEnabled => on && !destroyed && gameObject.activeInHierarchy;
+        public bool isActiveAndEnabled => on && gameObject.activeInHierarchy;
 
         // Unity finds Start, Update, OnEnable, OnDisable and Invoke's target by name, private or not.
         internal void Call(string method) =>
@@ -124,10 +124,8 @@ namespace UnityEngine
     {
         public static void print(object message) => Debug.Log(message);
         public void Invoke(string methodName, float time) => Engine.waits.Add((this, Time.now + time, null, methodName));
-        public Coroutine StartCoroutine(IEnumerator routine) { Engine.Resume(this, routine); return null; }
+        public void StartCoroutine(IEnumerator routine) => Engine.Resume(this, routine);
     }
-
-    public class Coroutine { }
 
     public class WaitForSeconds
     {
@@ -208,7 +206,7 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => down == key;
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {

@@ -146,9 +146,9 @@ public class GameTests
     {
         Play("open_single_player_scene", "me 3 0");
         Assert.False(KnobOnBase);
-        Play("want_to_seek", "wait 1", "me 0 0");
-        Assert.False(KnobOnBase);
-        var screen = Play("pause_fun", "wait 3");
+        Play("want_to_seek", "wait 1");
+        Assert.True(KnobOnBase);
+        var screen = Play("me 0 0", "pause_fun", "wait 3");
         Assert.Contains("time 0  volume 1\nCanvas/pause_btn\nCanvas/pause_panel\nCanvas/seek_img\nCanvas/timer_img\nCanvas/timer_img/timer_text \"119\"", screen);
         Assert.True(KnobOnBase);
         Assert.Equal(1, Ads);
