@@ -25,8 +25,8 @@ public class find_player : MonoBehaviour
         this.transform.LookAt(look_at);
 
         nav.SetDestination(player.transform.position);
-        // Matches stoppingDistance; speed 0 holds it in place.
-        if (nav.remainingDistance <= 2)
+        // Speed 0 holds it in place.
+        if (nav.remainingDistance <= nav.stoppingDistance)
         {
 
             nav.speed = 0;
